@@ -1,0 +1,174 @@
+using UnityEngine;
+using TMPro;
+
+public class SystemController : MonoBehaviour
+{
+
+    public TMP_Text scoreText;
+    public TMP_Text mulltiplier;
+
+    public GameObject GameOverWindow;
+
+    public TMP_Text finalScoreText;
+    public TMP_Text totalScoreText;
+
+    public GameObject multiplierBar;
+    public GameObject batteryBar;
+
+    public int currentMultiplier = 1;
+    public int score;
+    public float displayScore;
+    public float levelTime;
+
+    public int batteryLife = 45;
+    public float currentBatterLife = 45.0f;
+
+    public float multiplierAcumm;
+
+    public int CrowdLevel;
+    public int ChaosLevel;
+    public int TimeLevel;
+
+    public int TotalScore;
+
+    //Game Over
+    public float gameOverTotalScore;
+    public float gameOverCurrentScore;
+
+    public int MultiplierLevel;
+
+    public bool GameOverState;
+    public bool gameOverWindowDelay;
+
+    protected float windowDelayTimer;
+
+    private void Start()
+    {
+
+        TimeLevel = PlayerPrefs.GetInt("timeLevel", 0);
+
+        batteryLife += 15 * TimeLevel;
+        currentBatterLife = batteryLife;
+
+        CrowdLevel = PlayerPrefs.GetInt("crowdLevel", 0);
+        ChaosLevel = PlayerPrefs.GetInt("chaosLevel", 0);
+        MultiplierLevel = PlayerPrefs.GetInt("multiplierLevel", 0);
+
+        TotalScore = PlayerPrefs.GetInt("TotalIncome", 0);
+        gameOverTotalScore = TotalScore;
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        if (!GameOverState)
+        {
+            currentBatterLife -= Time.deltaTime;
+            batteryBar.transform.localScale = new Vector3(currentBatterLife / batteryLife, 1.0f, 1.0f);
+
+            if(displayScore < score)
+            {
+                displayScore += Time.deltaTime * 50.0f;
+                if(displayScore > score)
+                {
+                    displayScore = score;
+                }
+            }
+
+            multiplierAcumm -= Time.deltaTime * 5.0f * currentMultiplier;
+
+            scoreText.text = Mathf.Round(displayScore).ToString();
+            mulltiplier.text = "x" + currentMultiplier.ToString();
+
+            int minMultiplier = 0;
+            if (currentMultiplier > 1)
+            {
+                minMultiplier = 100 * (currentMultiplier / 2 * currentMultiplier / 2);
+            }
+            multiplierBar.transform.localScale = new Vector3(1.0f, (multiplierAcumm - minMultiplier) / ((100 * (currentMultiplier * currentMultiplier)) - minMultiplier), 1.0f);
+
+            if ((multiplierAcumm - minMultiplier) >= 100 * (currentMultiplier * currentMultiplier))
+            {
+                currentMultiplier *= 2;
+            }
+
+            if (multiplierAcumm < 0.0f)
+            {
+                multiplierAcumm = 0.0f;
+            }
+
+            if ((multiplierAcumm - minMultiplier) < 0.0f)
+            {
+                currentMultiplier /= 2;
+            }
+
+            if (currentBatterLife <= 0.0f)
+            {
+                currentBatterLife = 0.0f;
+                GameOver();
+            }
+
+        }
+        if(GameOverState)
+        {
+            if(gameOverWindowDelay == false)
+            {
+                windowDelayTimer += Time.deltaTime;
+                if(windowDelayTimer >= 1.0f)
+                {
+                    gameOverWindowDelay = true;
+                }
+            }
+            else
+            {
+                if(gameOverTotalScore < TotalScore)
+                {
+                    float speed = Time.deltaTime * Mathf.Max(TotalScore - gameOverTotalScore, 100);
+                    gameOverTotalScore += speed;
+                    gameOverCurrentScore -= speed;
+                }
+                else
+                {
+                    gameOverTotalScore = TotalScore;
+                    gameOverCurrentScore = 0.0f;
+                }
+
+                if(Input.anyKey)
+                {
+                    gameOverWindowDelay = true;
+                    gameOverTotalScore = TotalScore;
+                    gameOverCurrentScore = 0.0f;
+                }
+            }
+
+            finalScoreText.text = ((int)gameOverCurrentScore).ToString();
+            totalScoreText.text = ((int)gameOverTotalScore).ToString();
+        }
+    }
+
+    public void Score(int amount)
+    {
+        score += amount;
+        multiplierAcumm += amount;
+    }
+
+    public void GameOver()
+    {
+        //update total score & store.
+        TotalScore += score;
+        PlayerPrefs.SetInt("TotalIncome", TotalScore);
+
+        GameOverState = true;
+
+        finalScoreText.text = gameOverCurrentScore.ToString();
+        totalScoreText.text = ((int)gameOverTotalScore).ToString();
+        GameOverWindow.SetActive(true);
+
+        gameOverCurrentScore = (float)score;
+    }
+
+    public void ShopScreen()
+    {
+        UnityEngine.SceneManagement.SceneManager.LoadScene(1);
+    }
+}
