@@ -54,7 +54,7 @@ public class SystemController : MonoBehaviour
         ChaosLevel = PlayerPrefs.GetInt("chaosLevel", 0);
         MultiplierLevel = PlayerPrefs.GetInt("multiplierLevel", 0);
 
-        TotalScore = PlayerPrefs.GetInt("TotalIncome", 0);
+        TotalScore = PlayerPrefs.GetInt("TotalIncome", 1000);
         gameOverTotalScore = TotalScore;
     }
 
