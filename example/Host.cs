@@ -73,7 +73,7 @@ public static class Host
         else if (words.Length > 0 && words[0].Split('+').All(k => k == "wait" || keyNames.ContainsKey(k)))
         {
             KeyCode[] keys = words[0].Split('+').Where(keyNames.ContainsKey).Select(k => keyNames[k]).ToArray();
-            for (int i = words.Length > 1 ? int.Parse(words[1]) : 1; i > 0 && SceneManager.requested == null; i--)
+            for (int i = words.Length > 1 ? int.Parse(words[1]) : 1; i > 0; i--)
             {
                 Frame(keys);
             }
