@@ -55,7 +55,7 @@ public class RoundTests : Game
     }
 
     [Fact]
-    public void MultiplierDoublesAtEachStepAndHalvesWhenPointsStop()
+    public void MultiplierDoublesAtEachStepMultipliesThePointsAndHalvesWhenPointsStop()
     {
         Open(2);
         System.Score(100);
@@ -66,6 +66,7 @@ public class RoundTests : Game
         Assert.Contains("multiplier: x4\n", Host.Play("wait 2"));
         Assert.Contains("multiplier: x4\n", Host.Play("wait 250"));
         Assert.Contains("multiplier: x2\n", Host.Play("wait 5"));
+        Assert.Equal(100 + 1 + 401 * 2, System.score);
     }
 
     [Theory]

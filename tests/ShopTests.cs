@@ -65,10 +65,10 @@ public class ShopTests : Game
     }
 
     [Fact]
-    public void BuyingSavesTheLevelAndCountsThePointsDown()
+    public void BuyingSavesTheLevelUnlocksWhatNeedsItAndCountsThePointsDown()
     {
         Open(1);
-        Host.Play("speed");
+        Assert.Contains("[dash]\n", Host.Play("speed"));
         Assert.Equal(1, Saved("speedLevel"));
         Assert.Equal(0, Saved("TotalIncome"));
         Assert.Contains("points: 500\n", Host.Play("wait 25"));

@@ -112,20 +112,36 @@ public class ShopController : MonoBehaviour
         {
             shockwaveButton.button.interactable = false;
         }
+        else
+        {
+            shockwaveButton.button.interactable = true;
+        }
 
         if (inhaleLevel >= 2 || crowdLevel < 1)
         {
             inhaleButton.button.interactable = false;
+        }
+        else
+        {
+            inhaleButton.button.interactable = true;
         }
 
         if (dashLevel >= 2 || speedLevel < 1)
         {
             dashButton.button.interactable = false;
         }
+        else
+        {
+            dashButton.button.interactable = true;
+        }
 
         if (chaosLevel >= 2 || powerLevel < 1)
         {
             chaosButton.button.interactable = false;
+        }
+        else
+        {
+            chaosButton.button.interactable = true;
         }
 
 
@@ -133,10 +149,18 @@ public class ShopController : MonoBehaviour
         {
             multiplierButton.button.interactable = false;
         }
+        else
+        {
+            multiplierButton.button.interactable = true;
+        }
 
         if (timeLevel >= 2 || speedLevel < 1)
         {
             timeButton.button.interactable = false;
+        }
+        else
+        {
+            timeButton.button.interactable = true;
         }
 
         points.color += new Color(0.0f, Time.deltaTime, Time.deltaTime);

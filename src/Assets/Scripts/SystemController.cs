@@ -148,7 +148,7 @@ public class SystemController : MonoBehaviour
 
     public void Score(int amount)
     {
-        score += amount;
+        score += amount * currentMultiplier;
         multiplierAcumm += amount;
     }
 
