@@ -191,7 +191,7 @@ public static class Host
     {
         var system = Add<SystemController>("System");
         system.scoreText = AddText("score");
-        system.mulltiplier = AddText("multiplier");
+        system.multiplierText = AddText("multiplier");
         system.multiplierBar = new GameObject("multiplierBar");
         system.batteryBar = new GameObject("batteryBar");
         system.GameOverWindow = new GameObject("GameOverWindow");

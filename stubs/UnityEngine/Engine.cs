@@ -185,6 +185,17 @@ namespace UnityEngine.SceneManagement
     }
 }
 
+namespace UnityEngine.Serialization
+{
+    // Keeps a renamed field bound to the name that scenes saved it under
+    public class FormerlySerializedAsAttribute : Attribute
+    {
+        public FormerlySerializedAsAttribute(string oldName)
+        {
+        }
+    }
+}
+
 namespace UnityEngine.UI
 {
     public class Button : Component

@@ -1,11 +1,12 @@
 using UnityEngine;
+using UnityEngine.Serialization;
 using TMPro;
 
 public class SystemController : MonoBehaviour
 {
 
     public TMP_Text scoreText;
-    public TMP_Text mulltiplier;
+    [FormerlySerializedAs("mulltiplier")] public TMP_Text multiplierText;
 
     public GameObject GameOverWindow;
 
@@ -21,9 +22,9 @@ public class SystemController : MonoBehaviour
     public float levelTime;
 
     public int batteryLife = 45;
-    public float currentBatterLife = 45.0f;
+    [FormerlySerializedAs("currentBatterLife")] public float currentBatteryLife = 45.0f;
 
-    public float multiplierAcumm;
+    [FormerlySerializedAs("multiplierAcumm")] public float multiplierAccum;
 
     public int CrowdLevel;
     public int ChaosLevel;
@@ -48,7 +49,7 @@ public class SystemController : MonoBehaviour
         TimeLevel = PlayerPrefs.GetInt("timeLevel", 0);
 
         batteryLife += 15 * TimeLevel;
-        currentBatterLife = batteryLife;
+        currentBatteryLife = batteryLife;
 
         CrowdLevel = PlayerPrefs.GetInt("crowdLevel", 0);
         ChaosLevel = PlayerPrefs.GetInt("chaosLevel", 0);
@@ -63,8 +64,8 @@ public class SystemController : MonoBehaviour
     {
         if (!GameOverState)
         {
-            currentBatterLife -= Time.deltaTime;
-            batteryBar.transform.localScale = new Vector3(currentBatterLife / batteryLife, 1.0f, 1.0f);
+            currentBatteryLife -= Time.deltaTime;
+            batteryBar.transform.localScale = new Vector3(currentBatteryLife / batteryLife, 1.0f, 1.0f);
 
             if(displayScore < score)
             {
@@ -75,36 +76,36 @@ public class SystemController : MonoBehaviour
                 }
             }
 
-            multiplierAcumm -= Time.deltaTime * 5.0f * currentMultiplier;
+            multiplierAccum -= Time.deltaTime * 5.0f * currentMultiplier;
 
             scoreText.text = Mathf.Round(displayScore).ToString();
-            mulltiplier.text = "x" + currentMultiplier.ToString();
+            multiplierText.text = "x" + currentMultiplier.ToString();
 
             int minMultiplier = 0;
             if (currentMultiplier > 1)
             {
                 minMultiplier = 100 * (currentMultiplier / 2 * currentMultiplier / 2);
             }
-            multiplierBar.transform.localScale = new Vector3(1.0f, (multiplierAcumm - minMultiplier) / ((100 * (currentMultiplier * currentMultiplier)) - minMultiplier), 1.0f);
+            multiplierBar.transform.localScale = new Vector3(1.0f, (multiplierAccum - minMultiplier) / ((100 * (currentMultiplier * currentMultiplier)) - minMultiplier), 1.0f);
 
-            if ((multiplierAcumm - minMultiplier) >= 100 * (currentMultiplier * currentMultiplier))
+            if ((multiplierAccum - minMultiplier) >= 100 * (currentMultiplier * currentMultiplier))
             {
                 currentMultiplier *= 2;
             }
 
-            if (multiplierAcumm < 0.0f)
+            if (multiplierAccum < 0.0f)
             {
-                multiplierAcumm = 0.0f;
+                multiplierAccum = 0.0f;
             }
 
-            if ((multiplierAcumm - minMultiplier) < 0.0f)
+            if ((multiplierAccum - minMultiplier) < 0.0f)
             {
                 currentMultiplier /= 2;
             }
 
-            if (currentBatterLife <= 0.0f)
+            if (currentBatteryLife <= 0.0f)
             {
-                currentBatterLife = 0.0f;
+                currentBatteryLife = 0.0f;
                 GameOver();
             }
 
@@ -149,7 +150,7 @@ public class SystemController : MonoBehaviour
     public void Score(int amount)
     {
         score += amount * currentMultiplier;
-        multiplierAcumm += amount;
+        multiplierAccum += amount;
     }
 
     public void GameOver()
