@@ -136,7 +136,7 @@ public static class Host
             }
             else if (item != null)
             {
-                Renderer look = item.meshRenderer ?? (Renderer)item.skinnedMeshRednerer;
+                Renderer look = item.meshRenderer ?? (Renderer)item.skinnedMeshRenderer;
                 screen.Append($"item {g.name} at {g.transform.position} size {g.transform.localScale.x} {look?.material?.name}"
                     + string.Concat(g.GetComponents<Collider>().Where(c => c.enabled && c.material != null).Select(c => " " + c.material.name)) + (item.scoreable ? "" : " SCORED") + "\n");
             }
@@ -227,7 +227,7 @@ public static class Host
             item.gameObject.AddComponent<Collider>();
             item.scoreValue = scoreValue;
             item.inactiveMaterial = new Material { name = "grey" };
-            Renderer look = skinned ? item.skinnedMeshRednerer = item.gameObject.AddComponent<SkinnedMeshRenderer>() : item.gameObject.AddComponent<MeshRenderer>();
+            Renderer look = skinned ? item.skinnedMeshRenderer = item.gameObject.AddComponent<SkinnedMeshRenderer>() : item.gameObject.AddComponent<MeshRenderer>();
             look.material = new Material { name = "bright" };
             return item;
         }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Serialization;
 
 public class WorldItem : MonoBehaviour
 {
@@ -11,7 +12,7 @@ public class WorldItem : MonoBehaviour
     public bool scoreable = true;
 
     public MeshRenderer meshRenderer;
-    public SkinnedMeshRenderer skinnedMeshRednerer;
+    [FormerlySerializedAs("skinnedMeshRednerer")] public SkinnedMeshRenderer skinnedMeshRenderer;
 
     public int CrowdLevel;
 
@@ -27,7 +28,7 @@ public class WorldItem : MonoBehaviour
         rigidBody = gameObject.GetComponent<Rigidbody>();
 
 
-        if(meshRenderer == null && skinnedMeshRednerer == null)
+        if(meshRenderer == null && skinnedMeshRenderer == null)
         {
             meshRenderer = gameObject.GetComponent<MeshRenderer>();
         }
@@ -47,12 +48,12 @@ public class WorldItem : MonoBehaviour
 
             if(chaosCollider != null)
             {
-                Collider[] cols = gameObject.GetComponents<Collider>();
-                for(int i = 0; i < cols.Length; i++)
+                Collider[] colliders = gameObject.GetComponents<Collider>();
+                for(int i = 0; i < colliders.Length; i++)
                 {
-                    if(cols[i].enabled)
+                    if(colliders[i].enabled)
                     {
-                        cols[i].enabled = false; //Disable all colliders
+                        colliders[i].enabled = false; //Disable all colliders
                     }
                 }
 
@@ -61,12 +62,12 @@ public class WorldItem : MonoBehaviour
 
             if(chaosMat != null)
             {
-                Collider[] collidrs = gameObject.GetComponents<Collider>();
-                for (int i = 0; i < collidrs.Length; i++)
+                Collider[] colliders = gameObject.GetComponents<Collider>();
+                for (int i = 0; i < colliders.Length; i++)
                 {
-                    if (collidrs[i].enabled)
+                    if (colliders[i].enabled)
                     {
-                        collidrs[i].material = chaosMat;
+                        colliders[i].material = chaosMat;
                     }
                 }
             }
@@ -95,10 +96,10 @@ public class WorldItem : MonoBehaviour
                 meshRenderer.material = inactiveMaterial;
             }
 
-            if(skinnedMeshRednerer != null)
+            if(skinnedMeshRenderer != null)
             {
-                skinnedMeshRednerer.materials[0] = inactiveMaterial;
-                skinnedMeshRednerer.material = inactiveMaterial;
+                skinnedMeshRenderer.materials[0] = inactiveMaterial;
+                skinnedMeshRenderer.material = inactiveMaterial;
             }
 
             gameObject.tag = "0Point";
