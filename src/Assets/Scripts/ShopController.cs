@@ -47,7 +47,7 @@ public class ShopController : MonoBehaviour
         timeLevel = PlayerPrefs.GetInt("timeLevel", 0);
 
         TotalIncome = PlayerPrefs.GetInt("TotalIncome", 1000);
-        showIncome = (float)TotalIncome;
+        showIncome = TotalIncome;
 
         speedButton.system = this;
         powerButton.system = this;
@@ -90,7 +90,7 @@ public class ShopController : MonoBehaviour
         }
         else
         {
-            showIncome = (float)TotalIncome;
+            showIncome = TotalIncome;
         }
 
         if (speedLevel >= 3)

@@ -165,7 +165,7 @@ public class SystemController : MonoBehaviour
         totalScoreText.text = ((int)gameOverTotalScore).ToString();
         GameOverWindow.SetActive(true);
 
-        gameOverCurrentScore = (float)score;
+        gameOverCurrentScore = score;
     }
 
     public void ShopScreen()
